@@ -148,9 +148,8 @@ namespace Demo_ATThread
         {
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            // BeginInvoke queues this work on the UI thread and returns at once, so writing the
-            // batch file, the three-second sleep and starting the checker all run on the UI thread
-            // and block the window meanwhile.
+            // BeginInvoke queues this work on the UI thread, so writing the batch file, the
+            // three-second sleep and the checker's whole run block the window meanwhile.
             var result = this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 progress.Text = "Accessibility check process started !";
@@ -176,8 +175,7 @@ namespace Demo_ATThread
                     checker.EnableRaisingEvents = true;
                     checker.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     checker.Start();
-                    // Start does not wait, so HasExited is checked immediately after launch and
-                    // this message only shows if the process ended that quickly.
+                    checker.WaitForExit();
                     if (checker.HasExited)
                     {
                         progress.Text = "Process done - report generation in progress...";
@@ -188,9 +186,8 @@ namespace Demo_ATThread
 
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            // Status is only Completed if the UI thread finished the queued work within the
-            // two-second sleep; otherwise the report thread is never started.
-            if (result.Status == DispatcherOperationStatus.Completed)
+            // Wait blocks until the UI thread has finished the queued work, checker included.
+            if (result.Wait() == DispatcherOperationStatus.Completed)
             {
 
 
@@ -227,8 +224,7 @@ namespace Demo_ATThread
                     reporter.EnableRaisingEvents = true;
                     reporter.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                     reporter.Start();
-                    // As with the checker, this message only appears if the reporter exits before
-                    // this check.
+                    reporter.WaitForExit();
                     if (reporter.HasExited)
                     {
                         progress.Text = "Reports generated";
