@@ -8,6 +8,7 @@ using System.Windows.Media;
 
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 
 using System.Windows.Threading;
 
@@ -63,13 +64,17 @@ namespace Demo_ATThread
         private void wcagcbbox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ComboBox senderAsComboBox = sender as ComboBox;
-            // The container is null if the dropdown has not generated its items yet; the handler
-            // then returns without updating wcag_value.
+            // The container is null if the dropdown has not generated its items yet; the value
+            // then comes from the bound WCAG object.
             var entry = senderAsComboBox.ItemContainerGenerator.ContainerFromItem(senderAsComboBox.SelectedItem) as ComboBoxItem;
 
             //The textblock is called wcagitem, but it lives inside the item template. FindVisualChildByName is a helper method that allows us to find it:
             if (entry == null)
+            {
+                wcag_value = ((WCAG)senderAsComboBox.SelectedItem).wcag_guideline;
+                progress.Text = "WCAG selected...";
                 return;
+            }
 
             var textBox = FindVisualChildByName<TextBlock>(entry, "wcagitem");
             // The displayed text equals the item's wcag_guideline, so this reads the same value as
@@ -113,11 +118,10 @@ namespace Demo_ATThread
             string year_string = timenow_string.Year.ToString();
             string hour_string = timenow_string.Hour.ToString();
             string minutes_string = timenow_string.Minute.ToString();
+            string seconds_string = timenow_string.Second.ToString();
 
-            // Minute resolution only: two submits within the same minute produce the same
-            // timestamp and overwrite each other's results, e.g. 5 March 2024 14:07 gives
-            // "_5_3_2024_14_7".
-            timestamp = "_" + day_string + "_" + month_string + "_" + year_string + "_" + hour_string + "_" + minutes_string;
+            // Second resolution, e.g. 5 March 2024 14:07:09 gives "_5_3_2024_14_7_9".
+            timestamp = "_" + day_string + "_" + month_string + "_" + year_string + "_" + hour_string + "_" + minutes_string + "_" + seconds_string;
 
             // Creating config file with URL name
 
@@ -148,11 +152,11 @@ namespace Demo_ATThread
         {
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            // BeginInvoke queues this work on the UI thread, so writing the batch file, the
-            // three-second sleep and the checker's whole run block the window meanwhile.
-            var result = this.Dispatcher.BeginInvoke(new Action(() =>
+            // Task.Run keeps the batch file, the sleep and the checker's run off the UI thread;
+            // only the progress text goes through the Dispatcher.
+            var result = Task.Run(new Action(() =>
             {
-                progress.Text = "Accessibility check process started !";
+                this.Dispatcher.Invoke(new Action(() => progress.Text = "Accessibility check process started !"));
                 string bat_path = ".\\vspally.bat";
                 StreamWriter bat_file = new StreamWriter("vspally.bat");
                 string command_string = "";
@@ -167,7 +171,7 @@ namespace Demo_ATThread
 
                 if (File.Exists(bat_path))
                 {
-                    progress.Text = "Accessibility Process started...";
+                    this.Dispatcher.Invoke(new Action(() => progress.Text = "Accessibility Process started..."));
                     Process checker = new Process();
                     checker.StartInfo.CreateNoWindow = true;
                     checker.StartInfo.UseShellExecute = false;
@@ -178,16 +182,17 @@ namespace Demo_ATThread
                     checker.WaitForExit();
                     if (checker.HasExited)
                     {
-                        progress.Text = "Process done - report generation in progress...";
+                        this.Dispatcher.Invoke(new Action(() => progress.Text = "Process done - report generation in progress..."));
                     }
+                    checker.Dispose();
                 }
             }));
 
 
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            // Wait blocks until the UI thread has finished the queued work, checker included.
-            if (result.Wait() == DispatcherOperationStatus.Completed)
+            // Wait blocks until the queued work has finished, checker included.
+            if (result.Wait(Timeout.Infinite))
             {
 
 
@@ -203,9 +208,9 @@ namespace Demo_ATThread
 
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            var result = this.Dispatcher.BeginInvoke(new Action(() =>
+            var result = Task.Run(new Action(() =>
             {
-                progress.Text = "Report generation process started !";
+                this.Dispatcher.Invoke(new Action(() => progress.Text = "Report generation process started !"));
                 string bat_path = ".\\vspallyr.bat";
                 StreamWriter bat_file = new StreamWriter("vspallyr.bat");
                 string command_string = "";
@@ -227,8 +232,9 @@ namespace Demo_ATThread
                     reporter.WaitForExit();
                     if (reporter.HasExited)
                     {
-                        progress.Text = "Reports generated";
+                        this.Dispatcher.Invoke(new Action(() => progress.Text = "Reports generated"));
                     }
+                    reporter.Dispose();
                 }
             }));
 
