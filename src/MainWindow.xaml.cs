@@ -76,10 +76,10 @@ namespace Demo_ATThread
                 return;
             }
 
-            var textBox = FindVisualChildByName<TextBlock>(entry, "wcagitem");
+            var textBlock = FindVisualChildByName<TextBlock>(entry, "wcagitem");
             // The displayed text equals the item's wcag_guideline, so this reads the same value as
             // the bound WCAG object.
-            wcag_value = textBox.Text;
+            wcag_value = textBlock.Text;
             progress.Text = "WCAG selected...";
         }
 
@@ -112,13 +112,13 @@ namespace Demo_ATThread
         {
 
             // Creating Timestamp
-            var timenow_string = DateTime.Now;
-            string day_string = timenow_string.Day.ToString();
-            string month_string = timenow_string.Month.ToString();
-            string year_string = timenow_string.Year.ToString();
-            string hour_string = timenow_string.Hour.ToString();
-            string minutes_string = timenow_string.Minute.ToString();
-            string seconds_string = timenow_string.Second.ToString();
+            var timenow = DateTime.Now;
+            string day_string = timenow.Day.ToString();
+            string month_string = timenow.Month.ToString();
+            string year_string = timenow.Year.ToString();
+            string hour_string = timenow.Hour.ToString();
+            string minutes_string = timenow.Minute.ToString();
+            string seconds_string = timenow.Second.ToString();
 
             // Second resolution, e.g. 5 March 2024 14:07:09 gives "_5_3_2024_14_7_9".
             timestamp = "_" + day_string + "_" + month_string + "_" + year_string + "_" + hour_string + "_" + minutes_string + "_" + seconds_string;
