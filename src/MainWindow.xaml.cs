@@ -154,7 +154,7 @@ namespace Demo_ATThread
 
             // Task.Run keeps the batch file, the sleep and the checker's run off the UI thread;
             // only the progress text goes through the Dispatcher.
-            var result = Task.Run(() =>
+            var result = Task.Run(new Action(() =>
             {
                 this.Dispatcher.Invoke(new Action(() => progress.Text = "Accessibility check process started !"));
                 string bat_path = ".\\vspally.bat";
@@ -186,7 +186,7 @@ namespace Demo_ATThread
                     }
                     checker.Dispose();
                 }
-            });
+            }));
 
 
             Thread.Sleep(TimeSpan.FromSeconds(2));
@@ -208,7 +208,7 @@ namespace Demo_ATThread
 
             Thread.Sleep(TimeSpan.FromSeconds(2));
 
-            var result = Task.Run(() =>
+            var result = Task.Run(new Action(() =>
             {
                 this.Dispatcher.Invoke(new Action(() => progress.Text = "Report generation process started !"));
                 string bat_path = ".\\vspallyr.bat";
@@ -236,7 +236,7 @@ namespace Demo_ATThread
                     }
                     reporter.Dispose();
                 }
-            });
+            }));
 
 
             Thread.Sleep(TimeSpan.FromSeconds(5));
